@@ -76,6 +76,7 @@ namespace HEPlugin
 			filename = fn;
 			map = new Map();
 			map.Open(filename, true, true, false, false, false);
+			opened = true;
 
 
 		}
@@ -83,6 +84,7 @@ namespace HEPlugin
 		public void CloseMap()
 		{
 			map.Close();
+			opened = false;
 		}
 
 
@@ -457,6 +459,16 @@ namespace HEPlugin
 			StatusLbl.Text = "Working...";
 			try
 			{
+				if (FromTxt.Text == "")
+				{
+					StatusLbl.Text = "No From Value.";
+					return;
+				}
+				if (ToTxt.Text == "")
+				{
+					StatusLbl.Text = "No To Value.";
+					return;
+				}
 				if (Convert.ToInt32(FromTxt.Text) < 0)
 				{
 					StatusLbl.Text = "From Can't Be Less Than 0.";
@@ -475,16 +487,6 @@ namespace HEPlugin
 				if (Convert.ToInt32(FromTxt.Text) > Convert.ToInt32(ToTxt.Text))
 				{
 					StatusLbl.Text = "From Is Greater Than To.";
-					return;
-				}
-				if (FromTxt.Text == "")
-				{
-					StatusLbl.Text = "No From Value.";
-					return;
-				}
-				if (ToTxt.Text == "")
-				{
-					StatusLbl.Text = "No To Value.";
 					return;
 				}
 				if (toxtxt.Text == "") toxtxt.Text = "*";

@@ -28,6 +28,7 @@ public class HEPluginTests : IDisposable
 
 	public void Dispose()
 	{
+		if (plugin.GetOpened()) plugin.CloseMap();
 		form.Dispose();
 		File.Delete(path);
 	}
@@ -54,6 +55,14 @@ public class HEPluginTests : IDisposable
 		Assert.Equal("Spawn Points", plugin.PluginName());
 		Assert.Equal("Map Modder", plugin.PluginAuthor());
 		Assert.Equal(new[] { "scnr" }, plugin.TagType());
+	}
+
+	[Fact]
+	public void GetOpenedFollowsOpenMapAndCloseMap()
+	{
+		Assert.True(plugin.GetOpened());
+		plugin.CloseMap();
+		Assert.False(plugin.GetOpened());
 	}
 
 	[Fact]
@@ -105,6 +114,7 @@ public class HEPluginTests : IDisposable
 	[InlineData("0", "3", "To Value is Greater Than Spawns.")]
 	[InlineData("2", "1", "From Is Greater Than To.")]
 	[InlineData("1", "1", "Check From Value.")]
+	[InlineData("", "1", "No From Value.")]
 	public void SaveRefusesABadRange(string from, string to, string message)
 	{
 		Type("FromTxt", from);
