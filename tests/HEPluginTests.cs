@@ -35,7 +35,7 @@ public class HEPluginTests : IDisposable
 
 	T Find<T>(string name) where T : Control { return (T)plugin.Controls.Find(name, true)[0]; }
 	void Type(string name, string text) { Find<TextBox>(name).Text = text; }
-	string Status { get { return plugin.Controls.Find("StatusLbl", true)[0].Text; } }
+	string Status { get { return Find<Label>("StatusLbl").Text; } }
 
 	byte[] Closed()
 	{
