@@ -412,8 +412,7 @@ namespace HEPlugin
 			BinaryReader br = new BinaryReader(map.stream);
 			br.BaseStream.Seek(extraOff + 0x100, SeekOrigin.Begin);
 			tCount = br.ReadUInt32();
-			uint TC = tCount - 1;
-			ToTxt.Text = TC.ToString();
+			ToTxt.Text = (tCount - 1).ToString();
 			
 			for (int c = 0; c < tCount; c++)
 			{
@@ -425,14 +424,11 @@ namespace HEPlugin
 			for (UInt32 i = SpawnOffsets, k = 0; i < SpawnOffsets + (52 * tCount); i = i + 52)
 			{
 				br.BaseStream.Seek(i, SeekOrigin.Begin);
-				float tmpx = br.ReadSingle();
-				ArrayX[k] = tmpx;
+				ArrayX[k] = br.ReadSingle();
 				br.BaseStream.Seek(i + 0x4, SeekOrigin.Begin);
-				float tmpy = br.ReadSingle();
-				ArrayY[k] = tmpy;
+				ArrayY[k] = br.ReadSingle();
 				br.BaseStream.Seek(i + 0x8, SeekOrigin.Begin);
-				float tmpz = br.ReadSingle();
-				ArrayZ[k] = tmpz;
+				ArrayZ[k] = br.ReadSingle();
 				k++;
 			}
 
