@@ -407,10 +407,10 @@ namespace HEPlugin
 		public bool LoadTag(int itemNumber) 
 		{
 			tag = map.Index.items[itemNumber]; 
-			uint extraOff = tag.metaoffset - map.SecondaryMagic;
+			uint metaOffset = tag.metaoffset - map.SecondaryMagic;
 
 			BinaryReader br = new BinaryReader(map.stream);
-			br.BaseStream.Seek(extraOff + 0x100, SeekOrigin.Begin);
+			br.BaseStream.Seek(metaOffset + 0x100, SeekOrigin.Begin);
 			tCount = br.ReadUInt32();
 			ToTxt.Text = (tCount - 1).ToString();
 			
@@ -418,7 +418,7 @@ namespace HEPlugin
 			{
 				SpawnCmb.Items.Add(c);
 			}
-			br.BaseStream.Seek(extraOff + 0x104, SeekOrigin.Begin);
+			br.BaseStream.Seek(metaOffset + 0x104, SeekOrigin.Begin);
 			SpawnOffsets = br.ReadUInt32() - map.SecondaryMagic;
 
 			for (UInt32 i = SpawnOffsets, k = 0; i < SpawnOffsets + (52 * tCount); i = i + 52)
